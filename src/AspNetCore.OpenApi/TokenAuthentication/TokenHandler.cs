@@ -65,7 +65,7 @@ namespace Sellaro.AspNetCore.OpenApi.TokenAuthentication
             // Create authenticated user
             var identity = new ClaimsIdentity( "custom auth type", "uname", "urole" );
             identity.AddClaim( new Claim( "uname", user.Name ) );
-            identity.AddClaim( new Claim( "role", user.Role ) );
+            identity.AddClaim( new Claim( "urole", user.Role ) );
 
             var claimsPrincipal = new ClaimsPrincipal( new List<ClaimsIdentity>() { identity } );
             return AuthenticateResult.Success( new AuthenticationTicket( claimsPrincipal, "token" ) );

@@ -20,6 +20,7 @@ namespace Sellaro.AspNetCore.OpenApi.Utilities
             where TStore : class, IUserStore<T>
             where T : TokenUser
         {
+            builder.Services.AddHttpContextAccessor();
             builder.Services.AddScoped<T>( x => x.GetRequiredService<IHttpContextAccessor>().HttpContext.GetCurrentUser<T>() );
             builder.Services.AddScoped<IUserStore<T>, TStore>();
             return builder.AddScheme<TokenAuthenticationSchemeOptions, TokenHandler<T>>( authenticationScheme, displayName, configureOptions );
