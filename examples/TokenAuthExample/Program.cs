@@ -37,8 +37,12 @@ public class UserStore : IUserStore<TokenUser>
 public class AccountController : ControllerBase
 {
     [HttpPost( "/login" )]
-    public async Task<String> Login( String name )
+    public async Task<ActionResult<String>> Login( String name, String password, [FromServices] IConfiguration configuration )
     {
+        if ( password == null || password != configuration[$"Passwords:{name}"] )
+        {
+            return this.Unauthorized();
+        }
         await this.HttpContext.SignInAsync( new ClaimsPrincipal( new ClaimsIdentity( new[] { new Claim( ClaimTypes.Name, name ) }, "token" ) ) );
         return this.HttpContext.GetToken();
     }

@@ -1,4 +1,6 @@
+using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Sellaro.AspNetCore.OpenApi.TokenAuthentication;
 using System;
@@ -21,7 +23,8 @@ namespace Sellaro.AspNetCore.OpenApi.Tests
         private static async Task<HttpClient> Login( WebApplicationFactory<Program> factory, String name )
         {
             var client = factory.CreateClient();
-            var response = await client.PostAsync( $"/login?name={name}", null );
+            var password = factory.Services.GetRequiredService<IConfiguration>()[$"Passwords:{name}"];
+            var response = await client.PostAsync( $"/login?name={name}&password={password}", null );
             client.DefaultRequestHeaders.TryAddWithoutValidation( "Authorization", await response.Content.ReadAsStringAsync() );
             return client;
         }
@@ -48,7 +51,16 @@ namespace Sellaro.AspNetCore.OpenApi.Tests
             var unknown = this.factory.CreateClient();
             unknown.DefaultRequestHeaders.TryAddWithoutValidation( "Authorization", Guid.NewGuid().ToString() );
             await AssertChallenged( unknown );
-            await AssertChallenged( await Login( this.factory, "carol" ) );
+            using var storeless = this.factory.WithWebHostBuilder( b => b.UseSetting( "Passwords:carol", "carol" ) );
+            await AssertChallenged( await Login( storeless, "carol" ) );
+        }
+
+        [Fact]
+        public async Task LoginNeedsThePassword()
+        {
+            var client = this.factory.CreateClient();
+            Assert.Equal( HttpStatusCode.Unauthorized, ( await client.PostAsync( "/login?name=alice", null ) ).StatusCode );
+            Assert.Equal( HttpStatusCode.Unauthorized, ( await client.PostAsync( "/login?name=alice&password=builder", null ) ).StatusCode );
         }
 
         [Fact]
