@@ -28,9 +28,8 @@ namespace Sellaro.AspNetCore.OpenApi.TokenAuthentication
 
         protected override async Task HandleChallengeAsync( AuthenticationProperties properties )
         {
-            var httpCotext = Context;
-            httpCotext.Response.StatusCode = (int)200;
-            await httpCotext.Response.WriteAsync( JsonConvert.SerializeObject( new ApiResult() { ErrorCode = 401, Message = $"please login first please" } ) );
+            this.Context.Response.StatusCode = StatusCodes.Status200OK;
+            await this.Context.Response.WriteAsync( JsonConvert.SerializeObject( new ApiResult() { ErrorCode = StatusCodes.Status401Unauthorized, Message = "please login first please" } ) );
         }
 
         protected override async Task<AuthenticateResult> HandleAuthenticateAsync()
