@@ -39,7 +39,7 @@ public class AccountController : ControllerBase
     [HttpPost( "/login" )]
     public async Task<ActionResult<String>> Login( String name, String password, [FromServices] IConfiguration configuration )
     {
-        if ( password == null || password != configuration[$"Passwords:{name}"] )
+        if( password == null || password != configuration[$"Passwords:{name}"] )
         {
             return this.Unauthorized();
         }
